@@ -23,7 +23,10 @@ namespace Zuby.ADGV.Tests
                 SelectionBackColor = Color.FromArgb(128, 255, 0, 0),
                 Font = font,
                 WrapMode = DataGridViewTriState.True,
-                Alignment = DataGridViewContentAlignment.MiddleRight
+                Alignment = DataGridViewContentAlignment.MiddleRight,
+                Format = "N2",
+                Padding = new Padding(1, 2, 3, 4),
+                NullValue = "-"
             };
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
@@ -33,7 +36,8 @@ namespace Zuby.ADGV.Tests
                 Assert.Equal("new System.Windows.Forms.DataGridViewCellStyle { BackColor = System.Drawing.SystemColors.Window, "
                     + "ForeColor = System.Drawing.Color.Red, SelectionBackColor = System.Drawing.Color.FromArgb(128, 255, 0, 0), "
                     + "Font = new System.Drawing.Font(\"" + font.FontFamily.Name + "\", 9.75F, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point), "
-                    + "WrapMode = System.Windows.Forms.DataGridViewTriState.True, Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight }", code);
+                    + "WrapMode = System.Windows.Forms.DataGridViewTriState.True, Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight, "
+                    + "Format = @\"N2\", Padding = new System.Windows.Forms.Padding(1, 2, 3, 4), NullValue = @\"-\" }", code);
             }
             finally
             {
@@ -46,6 +50,8 @@ namespace Zuby.ADGV.Tests
         {
             var grid = new AdvancedDataGridView();
             Assert.False(_adapter.TryFormatSpecialValue(grid, new DataGridViewCellStyle(), out string code));
+            Assert.Null(code);
+            Assert.False(_adapter.TryFormatSpecialValue(grid, new DataGridViewCellStyle { BackColor = Color.Red, NullValue = 0 }, out code));
             Assert.Null(code);
             Assert.False(_adapter.TryFormatSpecialValue(grid, Color.Red, out code));
             Assert.Null(code);

@@ -55,8 +55,8 @@ namespace Zuby.ADGV
             if (value is DataGridViewCellStyle style)
             {
                 outCode = FormatCellStyle(style);
-                // A style with nothing set yields null, so false is returned and the caller falls
-                // back to its own formatting.
+                // A style with nothing set, or with a null value that is neither text nor null,
+                // yields null, so false is returned and the caller falls back to its own formatting.
                 return outCode != null;
             }
 
@@ -119,6 +119,22 @@ namespace Zuby.ADGV
             if (style.Alignment != DataGridViewContentAlignment.NotSet)
                 AddField("Alignment", "System.Windows.Forms.DataGridViewContentAlignment." + style.Alignment.ToString());
 
+            // Display format, padding and null value, each only where it differs from its default
+            if (!string.IsNullOrEmpty(style.Format))
+                AddField("Format", FormatString(style.Format));
+
+            if (style.Padding != Padding.Empty)
+                AddField("Padding", $"new System.Windows.Forms.Padding({style.Padding.Left.ToString()}, {style.Padding.Top.ToString()}, {style.Padding.Right.ToString()}, {style.Padding.Bottom.ToString()})");
+
+            if (!"".Equals(style.NullValue))
+            {
+                // Only text or null can be written here; any other null value leaves the whole
+                // style to the caller rather than dropping it.
+                if (style.NullValue != null && !(style.NullValue is string))
+                    return null;
+                AddField("NullValue", style.NullValue == null ? "null" : FormatString((string)style.NullValue));
+            }
+
             // If nothing was added, don't override anything
             if (first)
                 return null;
@@ -139,6 +155,12 @@ namespace Zuby.ADGV
             // Unnamed colors keep all four channels, e.g. alpha 128 red 255 gives FromArgb(128,
             // 255, 0, 0).
             return $"System.Drawing.Color.FromArgb({c.A.ToString()}, {c.R.ToString()}, {c.G.ToString()}, {c.B.ToString()})";
+        }
+
+        // A verbatim literal, so quotes are doubled and backslashes and line breaks stay as they are.
+        private static string FormatString(string s)
+        {
+            return "@\"" + s.Replace("\"", "\"\"") + "\"";
         }
 
         private static string FormatFontStyle(FontStyle fs)
