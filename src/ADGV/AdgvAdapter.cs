@@ -272,7 +272,7 @@ namespace Zuby.ADGV
 
             // make sure internal collections are initialized so
             // event handlers that check them don't hit null references
-            var tools = new[]
+            var collectionFields = new[]
             {
                 "_sortOrderList",
                 "_filterOrderList",
@@ -284,7 +284,7 @@ namespace Zuby.ADGV
             // a base class is not found and is skipped; any field whose type has no parameterless
             // constructor stays null.
             var type = adgv.GetType();
-            foreach (var fieldName in tools)
+            foreach (var fieldName in collectionFields)
             {
                 try
                 {
