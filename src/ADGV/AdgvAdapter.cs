@@ -113,18 +113,18 @@ namespace Zuby.ADGV
 
             // WrapMode / Alignment (only if actually set)
             if (style.WrapMode != DataGridViewTriState.NotSet)
-                AddField("WrapMode", "System.Windows.Forms.DataGridViewTriState." + style.WrapMode.ToString());
+                AddField("WrapMode", "System.Windows.Forms.DataGridViewTriState." + style.WrapMode);
 
             // NotSet is left out so the generated style keeps inheriting alignment from the grid.
             if (style.Alignment != DataGridViewContentAlignment.NotSet)
-                AddField("Alignment", "System.Windows.Forms.DataGridViewContentAlignment." + style.Alignment.ToString());
+                AddField("Alignment", "System.Windows.Forms.DataGridViewContentAlignment." + style.Alignment);
 
             // Display format, padding and null value, each only where it differs from its default
             if (!string.IsNullOrEmpty(style.Format))
                 AddField("Format", FormatString(style.Format));
 
             if (style.Padding != Padding.Empty)
-                AddField("Padding", $"new System.Windows.Forms.Padding({style.Padding.Left.ToString()}, {style.Padding.Top.ToString()}, {style.Padding.Right.ToString()}, {style.Padding.Bottom.ToString()})");
+                AddField("Padding", $"new System.Windows.Forms.Padding({style.Padding.Left}, {style.Padding.Top}, {style.Padding.Right}, {style.Padding.Bottom})");
 
             if (!"".Equals(style.NullValue))
             {
@@ -154,7 +154,7 @@ namespace Zuby.ADGV
 
             // Unnamed colors keep all four channels, e.g. alpha 128 red 255 gives FromArgb(128,
             // 255, 0, 0).
-            return $"System.Drawing.Color.FromArgb({c.A.ToString()}, {c.R.ToString()}, {c.G.ToString()}, {c.B.ToString()})";
+            return $"System.Drawing.Color.FromArgb({c.A}, {c.R}, {c.G}, {c.B})";
         }
 
         // A verbatim literal, so quotes are doubled and backslashes and line breaks stay as they are.
@@ -183,7 +183,7 @@ namespace Zuby.ADGV
         private static string FormatGraphicsUnit(GraphicsUnit unit)
         {
             // GraphicsUnit is an enum: Pixel, Point, etc.
-            return "System.Drawing.GraphicsUnit." + unit.ToString();
+            return "System.Drawing.GraphicsUnit." + unit;
         }
 
         // ---------------------------
