@@ -130,9 +130,12 @@ namespace Zuby.ADGV
             {
                 // Only text or null can be written here; any other null value leaves the whole
                 // style to the caller rather than dropping it.
-                if (style.NullValue != null && !(style.NullValue is string))
+                if (style.NullValue == null)
+                    AddField("NullValue", "null");
+                else if (style.NullValue is string text)
+                    AddField("NullValue", FormatString(text));
+                else
                     return null;
-                AddField("NullValue", style.NullValue == null ? "null" : FormatString((string)style.NullValue));
             }
 
             // If nothing was added, don't override anything
